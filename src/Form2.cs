@@ -64,6 +64,9 @@ namespace WebApp
             panelBloqueado.BorderStyle = BorderStyle.FixedSingle;
             panelBloqueado.Visible = false;
             this.Controls.Add(panelBloqueado);
+
+            // A imagem (Dock Fill) vai para trás do label e do panel
+            pictureBox1.SendToBack();
         }
 
         private void InicializarMercadoPago()
@@ -153,12 +156,15 @@ namespace WebApp
                     lblStatusMP.Text = "✅ Checkout criado! Abrindo navegador...";
                     lblStatusMP.ForeColor = Color.Green;
 
-                    // Abrir checkout no navegador padrão
-                    Process.Start(new ProcessStartInfo
-                    {
-                        FileName = checkoutUrl,
-                        UseShellExecute = true
-                    });
+                    // Abrir checkout no navegador padrão (no Unix, pelo xdg-open)
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                        Process.Start("xdg-open", checkoutUrl);
+                    else
+                        Process.Start(new ProcessStartInfo
+                        {
+                            FileName = checkoutUrl,
+                            UseShellExecute = true
+                        });
 
                     lblStatusMP.Text = "🌐 Checkout aberto. Aguardando pagamento...";
                     lblStatusMP.ForeColor = Color.Yellow;

@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -6,15 +9,23 @@ using Xunit;
 
 namespace WebApp.Tests
 {
-    public class Form2Testes : System.IDisposable
+    public class Form2Testes : IDisposable
     {
         private static readonly string appDir = Path.Combine(Application.StartupPath, "app");
         private static readonly string arquivoSenha = Path.Combine(appDir, "dwlderx.txt");
         private readonly CaixasDeMensagem caixas = new CaixasDeMensagem();
+        private readonly MercadoPagoFalso mercadoPago = new MercadoPagoFalso();
+
+        public Form2Testes()
+        {
+            Environment.SetEnvironmentVariable("MERCADOPAGO_API_URL", mercadoPago.Url);
+            Environment.SetEnvironmentVariable("BROWSER", "true");
+        }
 
         public void Dispose()
         {
             caixas.Dispose();
+            mercadoPago.Dispose();
             if (Directory.Exists(appDir))
                 Directory.Delete(appDir, true);
         }
@@ -25,6 +36,27 @@ namespace WebApp.Tests
             form.Show();
             Application.DoEvents();
             return form;
+        }
+
+        private static T Campo<T>(Form2 form, string nome) =>
+            (T)typeof(Form2).GetField(nome, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
+        private static void Esperar(Func<bool> condicao)
+        {
+            DateTime limite = DateTime.Now.AddSeconds(10);
+            while (!condicao() && DateTime.Now < limite)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        // Clica em OBTER CHAVE DE REGISTRO e espera o fim do clique
+        private static void Comprar(Form2 form)
+        {
+            var buttonComprar = (Button)form.Controls["buttonComprar"];
+            buttonComprar.PerformClick();
+            Esperar(() => buttonComprar.Text != "⏳ Processando...");
         }
 
         [Fact]
@@ -67,6 +99,85 @@ namespace WebApp.Tests
                 }
             }
             Assert.False(File.Exists(arquivoSenha));
+        }
+
+        [Fact]
+        public void ComprarCriaOCheckoutEAguardaOPagamento()
+        {
+            using (Form2 form = AbrirForm())
+            {
+                Comprar(form);
+
+                Assert.Equal("Bearer APP_USR-xxxx-YOUR-ACCESS-TOKEN", mercadoPago.Autorizacao);
+                Assert.Equal(37.5m, (decimal)mercadoPago.Preferencia["items"][0]["unit_price"]);
+                Assert.Equal(Campo<string>(form, "_externalReference"), (string)mercadoPago.Preferencia["external_reference"]);
+                Assert.Equal("🌐 Checkout aberto. Aguardando pagamento...", Campo<Label>(form, "lblStatusMP").Text);
+                Panel panelBloqueado = Campo<Panel>(form, "panelBloqueado");
+                Assert.True(panelBloqueado.Visible);
+                Assert.True(form.Controls.GetChildIndex(panelBloqueado) < form.Controls.GetChildIndex(form.Controls["pictureBox1"]));
+                Assert.True(Campo<System.Windows.Forms.Timer>(form, "_pollingTimer").Enabled);
+            }
+        }
+
+        [Fact]
+        public void ComprarComFalhaDaApiDevolveOBotao()
+        {
+            mercadoPago.StatusPreferencia = 500;
+            using (Form2 form = AbrirForm())
+            {
+                Comprar(form);
+
+                Assert.StartsWith("❌ Erro ao criar pagamento: ", Campo<Label>(form, "lblStatusMP").Text);
+                Assert.Contains("falha no teste", Campo<Label>(form, "lblStatusMP").Text);
+                var buttonComprar = (Button)form.Controls["buttonComprar"];
+                Assert.True(buttonComprar.Enabled);
+                Assert.Equal("💳 Comprar Licença", buttonComprar.Text);
+                Assert.False(Campo<System.Windows.Forms.Timer>(form, "_pollingTimer").Enabled);
+            }
+        }
+
+        [Fact]
+        public void ConsultaDoPagamentoMostraCadaStatus()
+        {
+            using (Form2 form = AbrirForm())
+            {
+                Comprar(form);
+                var timer = Campo<System.Windows.Forms.Timer>(form, "_pollingTimer");
+                timer.Interval = 50;
+                Label lblStatusMP = Campo<Label>(form, "lblStatusMP");
+                var buttonComprar = (Button)form.Controls["buttonComprar"];
+
+                foreach (var caso in new[] { new[] { null, "🔍 Aguardando pagamento..." },
+                    new[] { "pending", "⏳ Pagamento pendente. Aguardando..." },
+                    new[] { "falha", "⚠️ Erro ao consultar pagamento" },
+                    new[] { "rejected", "❌ Pagamento rejeitado! Tente novamente." } })
+                {
+                    mercadoPago.StatusPagamento = caso[0];
+                    Esperar(() => lblStatusMP.Text == caso[1]);
+                    Assert.Equal(caso[1], lblStatusMP.Text);
+                    Assert.Equal(caso[0] != "rejected", timer.Enabled);
+                }
+
+                Assert.True(buttonComprar.Enabled);
+                Assert.Equal("💳 Tentar Novamente", buttonComprar.Text);
+                Assert.False(Campo<Panel>(form, "panelBloqueado").Visible);
+            }
+        }
+
+        [Fact]
+        public void PagamentoAprovadoLiberaOPrograma()
+        {
+            mercadoPago.StatusPagamento = "approved";
+            Form2 form = AbrirForm();
+            Comprar(form);
+            Campo<System.Windows.Forms.Timer>(form, "_pollingTimer").Interval = 50;
+            Label lblStatusMP = Campo<Label>(form, "lblStatusMP");
+            Esperar(() => caixas.Textos.Count == 2);
+            // Descarta o form já: 2 s depois LiberarPrograma chamaria Application.Restart()
+            form.Dispose();
+
+            Assert.Equal("✅ PAGAMENTO APROVADO! Programa liberado!", lblStatusMP.Text);
+            Assert.True(File.Exists(arquivoSenha));
         }
     }
 }
