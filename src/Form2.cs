@@ -33,9 +33,9 @@ namespace WebApp
 
             if (Environment.OSVersion.Version.Major >= 10)
             {
-                int DWMWA_USE_IMMERSIVE_DARK_MODE_val = 1;
+                int usarModoEscuro = 1;
                 DwmSetWindowAttribute(this.Handle, DWMWA_USE_IMMERSIVE_DARK_MODE,
-                    ref DWMWA_USE_IMMERSIVE_DARK_MODE_val, 4);
+                    ref usarModoEscuro, 4);
             }
 
             InicializarComponentesMP();
